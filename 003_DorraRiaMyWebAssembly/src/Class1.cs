@@ -203,6 +203,7 @@ namespace DorraRia.MyWebAssembly
 			if (retMsg==botOptions.error && enableFailureLogging)
 			{
 				BLogWriter blgwrtr= new BLogWriter(botPath);
+				blgwrtr.FailureLogging=true;
 				blgwrtr.WriteLog((BLog)blogs[0]);
 			}
 			return retMsg;
@@ -282,16 +283,14 @@ namespace DorraRia.MyWebAssembly
 				{
 					//var to string var value
 					string respText=expRsp.ResponseText + " ";
-					// Writes the variable-filled text back into the shared Response object, so a
-					// $name in a response's text is replaced for good the first time it is checked
-					// and later values of that variable are not seen.
-					expRsp.ResponseText=SetMsg(respText.Trim()).Trim();
+					// Filled in at each check, so a $name always compares with its current value.
+					string expText=SetMsg(respText.Trim()).Trim();
 				
 					switch (expRsp.rspOperator)
 					{
 						//exact match
 						case ResponseOperator.Exact:
-							if (response.ToLower()==expRsp.ResponseText.ToLower())
+							if (response.ToLower()==expText.ToLower())
 							{								
 								if (isMoveFarward &&  MoveFarwardNodes.Contains(expRsp.ToNode))
 								{
@@ -330,7 +329,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response.contains 
 						case ResponseOperator.Contains:
-							if (response.ToLower().IndexOf(expRsp.ResponseText.ToLower())>=0)
+							if (response.ToLower().IndexOf(expText.ToLower())>=0)
 							{
 								if (isMoveFarward &&  MoveFarwardNodes.Contains(expRsp.ToNode))
 								{
@@ -367,7 +366,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response does not contains
 						case ResponseOperator.DoesntContain:
-							if (response.ToLower().IndexOf(expRsp.ResponseText.ToLower())<0)
+							if (response.ToLower().IndexOf(expText.ToLower())<0)
 							{
 								if (isMoveFarward &&  MoveFarwardNodes.Contains(expRsp.ToNode))
 								{
@@ -404,7 +403,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response begins with
 						case ResponseOperator.BeginWith:
-							if (response.ToLower().StartsWith(expRsp.ResponseText.ToLower()))
+							if (response.ToLower().StartsWith(expText.ToLower()))
 							{
 								if (isMoveFarward &&  MoveFarwardNodes.Contains(expRsp.ToNode))
 								{
@@ -440,7 +439,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response ends with
 						case ResponseOperator.EndWith:
-							if (response.ToLower().EndsWith(expRsp.ResponseText.ToLower()))
+							if (response.ToLower().EndsWith(expText.ToLower()))
 							{
 								if (isMoveFarward &&  MoveFarwardNodes.Contains(expRsp.ToNode))
 								{
@@ -479,7 +478,7 @@ namespace DorraRia.MyWebAssembly
 							// Splitting on single spaces leaves empty entries for doubled spaces;
 							// those are skipped, as an empty string would be found in any reply.
 							// The check is by substring, so "cat" also matches "concatenate".
-							string[] rtxt=(expRsp.ResponseText.ToLower()).Split(' ');
+							string[] rtxt=(expText.ToLower()).Split(' ');
 							foreach (string txt in rtxt)
 							{
 								if (txt=="")
@@ -523,7 +522,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response conatins none of the words
 						case ResponseOperator.NotAnyOfTheWords:
-							string[] rtxt1=expRsp.ResponseText.ToLower().Split(' ');
+							string[] rtxt1=expText.ToLower().Split(' ');
 							bool noWordFound=true;
 							foreach (string txt in rtxt1)
 							{
@@ -573,7 +572,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response contains words
 						case ResponseOperator.ContainWords:
-							string[] vtxt=(expRsp.ResponseText.ToLower()).Split(' ');
+							string[] vtxt=(expText.ToLower()).Split(' ');
 							bool wordsFound=false;
 							foreach (string txt in vtxt)
 							{
@@ -627,7 +626,7 @@ namespace DorraRia.MyWebAssembly
 							break;
 						//Response contains none of the words						
 						case ResponseOperator.DoesnotContainWords:
-							string[] otxt=(expRsp.ResponseText.ToLower()).Split(' ');
+							string[] otxt=(expText.ToLower()).Split(' ');
 							bool wordsNotFound=false;
 							foreach (string txt in otxt)
 							{
@@ -743,13 +742,13 @@ namespace DorraRia.MyWebAssembly
 		/// <summary>
 		/// Replaces each $word with the variable of that name; unknown names stay as they are.
 		/// Replace acts on the whole string, so "$a" also rewrites the front of "$ab" when "a" is
-		/// defined. Splitting ignores punctuation, so "$name," looks up "name,".
+		/// defined.
 		/// </summary>
 		public string SetMsg(string str)
 		{
 			//set $ variables
 			string tmpStr=str + " ";
-			string[] msgwrds=tmpStr.Split(new char[]{' ', '\r','\n'});
+			string[] msgwrds=tmpStr.Split(new char[]{' ', '\r','\n', ',', '.', '!', '?', ';', ':', '\'', '"', '(', ')'});
 			foreach (string wrd in msgwrds)
 			{
 				if (wrd.StartsWith("$"))
@@ -803,14 +802,14 @@ namespace DorraRia.MyWebAssembly
 		}
 		
 		/// <summary>
-		/// True only for a NormalBot node that has no outgoing responses and no MoveToBase, meaning
+		/// True only for a QABot node that has no outgoing responses and no MoveToBase, meaning
 		/// the conversation cannot continue.
 		/// </summary>
 		public bool LastMessage
 		{
 			get
 			{
-				if ((CurrNode.OutLines.Count<=0 && botOptions.botType==BotOptions.BotType.NormalBot && !CurrNode.MoveToBase)) 
+				if ((CurrNode.OutLines.Count<=0 && botOptions.botType==BotOptions.BotType.QABot && !CurrNode.MoveToBase)) 
 				{
 					return true;
 				}

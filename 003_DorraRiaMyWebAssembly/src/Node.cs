@@ -28,15 +28,13 @@ namespace DorraRia.MyWebAssembly
 		{
 			isMinimized = false;
 			lstQ = new List<string>();
-			// Seeded with one empty entry so txtQ's index 0 always exists.
-			lstQ.Add(string.Empty);
 		}
 
 		public Node(string ID,string txtQ, Point location):this()
 		{
 			_id=ID;
 			_location=location;
-			lstQ[0] = txtQ;
+			this.txtQ = txtQ;
 		}
 
 		public string ID
@@ -47,7 +45,7 @@ namespace DorraRia.MyWebAssembly
 
 		public List<string> RandomQ
 		{
-			// Replacing the list with an empty one makes txtQ and GetRandomQ throw.
+			// Replacing the list with an empty one makes GetRandomQ throw.
 			set{this.lstQ=value;}
 			get{return lstQ;}
 		}
@@ -62,9 +60,9 @@ namespace DorraRia.MyWebAssembly
 
 		public string txtQ
 		{
-			// Setting txtQ overwrites only the first alternative.
-			set {this.lstQ[0] = value;}
-			get {return lstQ[0];}
+			// Setting txtQ overwrites only the first alternative, or adds it to an empty list.
+			set {if (lstQ.Count == 0) lstQ.Add(value); else this.lstQ[0] = value;}
+			get {return lstQ.Count == 0 ? string.Empty : lstQ[0];}
 		}
 	
 		public Point Location
