@@ -278,13 +278,13 @@ namespace DorraRia.BotStudio
         public void Remove()
         {
 
-            for (int i = 0; i < node.InLines.Count; i++)
+            for (int i = node.InLines.Count - 1; i >= 0; i--)
             {
                 Line line = DataSource.Responses[node.InLines[i].ToString()];
                 line.RemoveLine();
             }
 
-            for (int i = 0; i < node.OutLines.Count; i++)
+            for (int i = node.OutLines.Count - 1; i >= 0; i--)
             {
                 Line line = DataSource.Responses[node.OutLines[i].ToString()];
                 line.RemoveLine();

@@ -66,7 +66,7 @@ namespace DorraRia.BotStudio
 			{
 				if(DataSource.GetNode(txtCaption.Text) != null)//exists
 				{
-					MessageBox.Show("Node already exist.", Application.ProductName, MessageBoxButtons.OK);
+					MessageBox.Show("Node already exist.", Application.Name, MessageBoxButtons.OK);
 				}
 				else
 				{

@@ -25,7 +25,7 @@ namespace DorraRia.BotStudio
 		private ArrayList blogs = new ArrayList();
 		
 		/// <summary>
-		/// path may be empty or point to no file; the list then stays empty.
+		/// path may be empty or have no log beside it; the list then stays empty.
 		/// </summary>
 		public frmBLog(frmMain mainParent, string path)
 		{
@@ -142,7 +142,7 @@ namespace DorraRia.BotStudio
 
 		private void populateLogs()
 		{
-			if(path == "" || !System.IO.File.Exists(path))
+			if(path == "" || !System.IO.File.Exists(System.IO.Path.ChangeExtension(path, ".blog")))
 			{
 				return;
 			}
@@ -183,8 +183,8 @@ namespace DorraRia.BotStudio
 		}
 
 		/// <summary>
-		/// Only the in-memory list and the view change here. Both are removed at the same index,
-		/// which holds because lvLogs is unsorted and filled in blogs order.
+		/// The list and the view are cut at the same index, which holds because lvLogs is unsorted
+		/// and filled in blogs order; the .blog file is then rewritten from the list.
 		/// </summary>
 		private void mnuRemoveLog_Click(object sender, System.EventArgs e)
 		{
@@ -193,6 +193,9 @@ namespace DorraRia.BotStudio
 				// blogs is cut first, while SelectedIndices still refers to the row being removed.
 				blogs.RemoveAt(lvLogs.SelectedIndices[0]);
 				lvLogs.Items.RemoveAt(lvLogs.SelectedIndices[0]);
+				BLogWriter blogWriter = new BLogWriter(path);
+				blogWriter.BLogs = blogs;
+				blogWriter.Write();
 			}
 		}
 

@@ -799,7 +799,7 @@ namespace DorraRia.BotStudio
 			if (strID == "")
 			{
 				strID = DataSource.NewNode();
-                if (DataSource.botOptions.botType == BotOptions.BotType.User) //user bots
+                if (DataSource.botOptions.botType == BotOptions.BotType.QABot) //user bots
                 {
                     node.MoveToRoot = false;
                     node.MoveToBase = false;

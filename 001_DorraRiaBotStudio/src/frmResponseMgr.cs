@@ -108,6 +108,7 @@ namespace DorraRia.BotStudio
 																						  this.cHeaderRspID,
 																						  this.cHeaderResponse,
 																						  this.cHeaderPriority});
+			this.lvResponses.ContextMenu = this.cmnuResponse;
 			this.lvResponses.FullRowSelect = true;
 			this.lvResponses.GridLines = true;
 			this.lvResponses.HideSelection = false;
@@ -220,9 +221,6 @@ namespace DorraRia.BotStudio
 
 		private void AddResponse(object sender, System.EventArgs e)
 		{
-			// Reads the selected row without checking that one exists, so it throws on an empty
-			// selection; the value is not used by the call that follows.
-			DorraRia.MyWebAssembly.Response rsp = (DorraRia.MyWebAssembly.Response)lvResponses.SelectedItems[0].Tag;
 			parent.NewResponse();
 			this.populateResponses();
 		}
