@@ -533,7 +533,7 @@ namespace DorraRia.MyMessenger
             // 
             this.mnuRegService.Index = 1;
             this.mnuRegService.Text = "Register with a Service";
-            this.mnuRegService.Click += new System.EventHandler(this.mnuJBrowser_Click);
+            this.mnuRegService.Click += new System.EventHandler(this.mnuRegService_Click);
             // 
             // mnuShowDbg
             // 
@@ -699,6 +699,7 @@ namespace DorraRia.MyMessenger
             // 
             this.rtfDebug.BackColor = System.Drawing.Color.White;
             this.rtfDebug.BorderStyle = System.Windows.Forms.BorderStyle.None;
+            this.rtfDebug.DetectUrls = false;
             this.rtfDebug.Dock = System.Windows.Forms.DockStyle.Fill;
             this.rtfDebug.Location = new System.Drawing.Point(0, 0);
             this.rtfDebug.Name = "rtfDebug";
@@ -1058,13 +1059,10 @@ namespace DorraRia.MyMessenger
         }
         private bool TreeContains(TreeNode node, string contact)
         {
-            foreach (TreeNode group in RosterTree.Nodes)
+            foreach (TreeNode groupmember in node.Nodes)
             {
-                foreach (TreeNode groupmember in group.Nodes)
-                {
-                    if (groupmember.Text == contact)
-                        return true;
-                }
+                if (groupmember.Text == contact)
+                    return true;
             }
             return false;
         }
@@ -1231,7 +1229,11 @@ namespace DorraRia.MyMessenger
                         this.mnuBotService.Checked = false;
                         return;
                     }
-                    // Each message from a sender with no open chat window starts a new bot on its
+                    // A sender whose bot still runs is answered by that bot.
+                    foreach (BotTask running in RunningBots.ToArray())
+                        if (running.UserJid == msg.From.Bare)
+                            return;
+                    // Each message from a new sender with no open chat window starts a new bot on its
                     // own thread. The bot copies the template's path, run time and sign-in, and is
                     // aimed at the sender's bare JID. The triggering message body is handed over
                     // as its first response.
@@ -1335,6 +1337,8 @@ namespace DorraRia.MyMessenger
                 if (status != "")
                 {
                     XmppCon.Status = status;
+                    // Cleared so that setForm's selection always sends the chosen presence.
+                    cboStatus.SelectedIndex = -1;
                 }
                 interState();
                 // Sign Out is enabled before Open, so connection errors during the attempt reach
@@ -1926,8 +1930,9 @@ namespace DorraRia.MyMessenger
         }
 
         /// <summary>
-        /// Renames the key in Groups only and refuses a name that already exists. The member list
-        /// object is carried over unchanged.
+        /// Renames the key in Groups and the group in each member's Contacts entry, whose roster
+        /// item is re-sent as in RemoveGroup, and refuses a name that already exists. The member
+        /// list object is carried over unchanged.
         /// </summary>
         private bool RenameGroup(string oldGroup, string newGroup)
         {
@@ -1939,6 +1944,12 @@ namespace DorraRia.MyMessenger
             System.Collections.ArrayList list = (System.Collections.ArrayList)Groups[oldGroup];
             Groups.Remove(oldGroup);
             Groups.Add(newGroup, list);
+            foreach (string jid in list)
+            {
+                System.Collections.ArrayList contactGroups = (System.Collections.ArrayList)Contacts[jid];
+                contactGroups[contactGroups.IndexOf(oldGroup)] = newGroup;
+                XmppCon.RosterManager.AddRosterItem(new agsXMPP.Jid(jid), "", (string[])contactGroups.ToArray(typeof(string)));
+            }
             return true;
         }
         private void mnuRemoveGroup_Click(object sender, System.EventArgs e)
