@@ -180,11 +180,7 @@ namespace DorraRia.MyMessenger
             foreach (DictionaryEntry entry in agents)
                 AddService((string)entry.Key, ((Agent)entry.Value).Name);
 
-            IQ iq = new IQ(IqType.get);
-            iq.To = server;
-            Element query = new Element("query");
-            query.Namespace = "http://jabber.org/protocol/disco#items";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, server, "query", "http://jabber.org/protocol/disco#items");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnItemsResult), null);
         }
 
@@ -218,11 +214,7 @@ namespace DorraRia.MyMessenger
             item.SubItems.AddRange(new string[] { (name == null) ? "" : name, "", "" });
             lvwServices.Items.Add(item);
 
-            IQ iq = new IQ(IqType.get);
-            iq.To = new Jid(jid);
-            Element query = new Element("query");
-            query.Namespace = "http://jabber.org/protocol/disco#info";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, new Jid(jid), "query", "http://jabber.org/protocol/disco#info");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnInfoResult), item);
         }
 
@@ -277,35 +269,7 @@ namespace DorraRia.MyMessenger
                 MessageBox.Show(this, item.Text + " does not support " + action + ".", App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            IQ iq = new IQ(IqType.get);
-            iq.To = new Jid(item.Text);
-            Element query = new Element("query");
-            query.Namespace = ns;
-            iq.Query = query;
-            lblStatus.Text = "Asking " + item.Text + "...";
-            XmppCon.IqGrabber.SendIq(iq, new IqCB(OnInstructionsResult), new param(action, "", item.Text));
-        }
-
-        private void OnInstructionsResult(object sender, IQ iq, object data)
-        {
-            if (this.IsDisposed)
-                return;
-            if (this.InvokeRequired)
-            {
-                BeginInvoke(new IqResultDelegate(OnInstructionsResult), new object[] { sender, iq, data });
-                return;
-            }
-            lblStatus.Text = "";
-            param p = (param)data;
-            if (iq.Type == IqType.error)
-            {
-                MessageBox.Show(this, p.ServiceName + " refused: " + Util.ErrorText(iq), App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return;
-            }
-            string instructions = (iq.Query == null) ? null : iq.Query.GetTag("instructions");
-            p.Instructions = (instructions == null) ? "" : instructions;
-            this.Tag = p;
-            this.DialogResult = DialogResult.OK;
+            Util.AskInstructions(this, lblStatus, XmppCon, action, ns, item.Text);
         }
     }
 }

@@ -174,11 +174,7 @@ namespace DorraRia.MyMessenger
             lblStatus.Text = "Looking for services...";
             AskInfo(server.ToString(), "");
 
-            IQ iq = new IQ(IqType.get);
-            iq.To = server;
-            Element query = new Element("query");
-            query.Namespace = "http://jabber.org/protocol/disco#items";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, server, "query", "http://jabber.org/protocol/disco#items");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnItemsResult), null);
         }
 
@@ -204,11 +200,7 @@ namespace DorraRia.MyMessenger
         /// </summary>
         private void AskInfo(string jid, string name)
         {
-            IQ iq = new IQ(IqType.get);
-            iq.To = new Jid(jid);
-            Element query = new Element("query");
-            query.Namespace = "http://jabber.org/protocol/disco#info";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, new Jid(jid), "query", "http://jabber.org/protocol/disco#info");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnInfoResult), new string[] { jid, (name == null) ? "" : name });
         }
 
@@ -247,36 +239,7 @@ namespace DorraRia.MyMessenger
                 MessageBox.Show(this, "Please choose a service.", App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-            string service = lvwServices.SelectedItems[0].Text;
-            IQ iq = new IQ(IqType.get);
-            iq.To = new Jid(service);
-            Element query = new Element("query");
-            query.Namespace = ns;
-            iq.Query = query;
-            lblStatus.Text = "Asking " + service + "...";
-            XmppCon.IqGrabber.SendIq(iq, new IqCB(OnInstructionsResult), new param(action, "", service));
-        }
-
-        private void OnInstructionsResult(object sender, IQ iq, object data)
-        {
-            if (this.IsDisposed)
-                return;
-            if (this.InvokeRequired)
-            {
-                BeginInvoke(new IqResultDelegate(OnInstructionsResult), new object[] { sender, iq, data });
-                return;
-            }
-            lblStatus.Text = "";
-            param p = (param)data;
-            if (iq.Type == IqType.error)
-            {
-                MessageBox.Show(this, p.ServiceName + " refused: " + Util.ErrorText(iq), App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                return;
-            }
-            string instructions = (iq.Query == null) ? null : iq.Query.GetTag("instructions");
-            p.Instructions = (instructions == null) ? "" : instructions;
-            this.Tag = p;
-            this.DialogResult = DialogResult.OK;
+            Util.AskInstructions(this, lblStatus, XmppCon, action, ns, lvwServices.SelectedItems[0].Text);
         }
     }
 }

@@ -245,11 +245,7 @@ namespace DorraRia.MyMessenger
 
         private void frmProfile_Load(object sender, System.EventArgs e)
         {
-            IQ iq = new IQ(IqType.get);
-            iq.To = new Jid(jid.Bare);
-            Element query = new Element("vCard");
-            query.Namespace = "vcard-temp";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, new Jid(jid.Bare), "vCard", "vcard-temp");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnVcardResult), null);
         }
 

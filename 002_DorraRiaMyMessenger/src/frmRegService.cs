@@ -141,11 +141,7 @@ namespace DorraRia.MyMessenger
 
         private void frmRegService_Load(object sender, System.EventArgs e)
         {
-            IQ iq = new IQ(IqType.get);
-            iq.To = service;
-            Element query = new Element("query");
-            query.Namespace = "jabber:iq:register";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, service, "query", "jabber:iq:register");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnFieldsResult), null);
         }
 
@@ -173,34 +169,18 @@ namespace DorraRia.MyMessenger
                     lblStatus.Text = "You are registered already.";
                 if (field.TagName == "instructions" || field.TagName == "x" || field.TagName == "registered")
                     continue;
-                int y = fields.Count * 28;
-                Label label = new Label();
-                label.Location = new Point(0, y + 3);
-                label.Size = new Size(90, 20);
-                label.Text = field.TagName + ":";
-                TextBox box = new TextBox();
-                box.Location = new Point(96, y);
-                box.Size = new Size(220, 20);
-                box.Text = field.Value;
-                box.Tag = field.TagName;
+                TextBox box = Util.AddField(pnlFields, fields, field);
                 if (field.TagName == "password")
                     box.PasswordChar = '*';
-                pnlFields.Controls.Add(label);
-                pnlFields.Controls.Add(box);
-                fields.Add(box);
             }
             cmdRegister.Enabled = true;
         }
 
         private void cmdRegister_Click(object sender, System.EventArgs e)
         {
-            IQ iq = new IQ(IqType.set);
-            iq.To = service;
-            Element query = new Element("query");
-            query.Namespace = "jabber:iq:register";
+            IQ iq = Util.QueryIq(IqType.set, service, "query", "jabber:iq:register");
             foreach (TextBox box in fields)
-                query.AddChild(new Element((string)box.Tag, box.Text));
-            iq.Query = query;
+                iq.Query.AddChild(new Element((string)box.Tag, box.Text));
             lblStatus.Text = "Registering...";
             cmdRegister.Enabled = false;
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnRegisterResult), null);

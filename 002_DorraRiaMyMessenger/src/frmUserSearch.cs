@@ -154,11 +154,7 @@ namespace DorraRia.MyMessenger
 
         private void frmUserSearch_Load(object sender, System.EventArgs e)
         {
-            IQ iq = new IQ(IqType.get);
-            iq.To = service;
-            Element query = new Element("query");
-            query.Namespace = "jabber:iq:search";
-            iq.Query = query;
+            IQ iq = Util.QueryIq(IqType.get, service, "query", "jabber:iq:search");
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnFieldsResult), null);
         }
 
@@ -183,19 +179,7 @@ namespace DorraRia.MyMessenger
                 // The instructions are shown already; a data form (x) is not used.
                 if (field.TagName == "instructions" || field.TagName == "x")
                     continue;
-                int y = fields.Count * 28;
-                Label label = new Label();
-                label.Location = new Point(0, y + 3);
-                label.Size = new Size(90, 20);
-                label.Text = field.TagName + ":";
-                TextBox box = new TextBox();
-                box.Location = new Point(96, y);
-                box.Size = new Size(220, 20);
-                box.Text = field.Value;
-                box.Tag = field.TagName;
-                pnlFields.Controls.Add(label);
-                pnlFields.Controls.Add(box);
-                fields.Add(box);
+                Util.AddField(pnlFields, fields, field);
                 lvwResults.Columns.Add(field.TagName, 70, HorizontalAlignment.Left);
             }
             lblStatus.Text = "";
@@ -204,13 +188,9 @@ namespace DorraRia.MyMessenger
 
         private void cmdSearch_Click(object sender, System.EventArgs e)
         {
-            IQ iq = new IQ(IqType.set);
-            iq.To = service;
-            Element query = new Element("query");
-            query.Namespace = "jabber:iq:search";
+            IQ iq = Util.QueryIq(IqType.set, service, "query", "jabber:iq:search");
             foreach (TextBox box in fields)
-                query.AddChild(new Element((string)box.Tag, box.Text.Trim()));
-            iq.Query = query;
+                iq.Query.AddChild(new Element((string)box.Tag, box.Text.Trim()));
             lblStatus.Text = "Searching...";
             lvwResults.Items.Clear();
             XmppCon.IqGrabber.SendIq(iq, new IqCB(OnSearchResult), null);
