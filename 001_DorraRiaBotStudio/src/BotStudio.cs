@@ -438,6 +438,7 @@ namespace DorraRia.BotStudio
             // Toggles the stored state first, so SetMinState applies the new state.
             _node.IsMinimized = !_node.IsMinimized;
             SetMinState(true);
+            DataSource.BotChanged = true;
         }
         /// <summary>
         /// 18 is the caption height and 111 the full designed size. The constructor passes false

@@ -99,6 +99,7 @@ namespace DorraRia.BotStudio
 			node.Name = newName;
 			DataSource.Nodes.Remove(oldName);
 			DataSource.Nodes.Add(newName,node);
+			DataSource.BotChanged = true;
 		}
 
 		/// <summary> 

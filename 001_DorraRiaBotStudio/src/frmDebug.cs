@@ -196,7 +196,7 @@ namespace DorraRia.BotStudio
 					{
 						ctl.setColor();
 					}
-					Line ln = DataSource.Responses[rsp.id] as Line;
+					Line ln = DataSource.GetResponse(rsp.id);
 					if(ln != null)
 					{
 						ln.setColor();
@@ -271,7 +271,7 @@ namespace DorraRia.BotStudio
 				CtlNode n = DataSource.GetNode(rsp.ToNode);
 				if(n != null)
 					n.setDebugColor();
-				Line ln = DataSource.Responses[rsp.id] as Line;
+				Line ln = DataSource.GetResponse(rsp.id);
 				if(ln != null)
 					ln.setDebugColor();
 				CurrTrans.Add(rsp);
@@ -304,7 +304,7 @@ namespace DorraRia.BotStudio
 					CtlNode n = DataSource.GetNode(rsp.ToNode);
 					if(n != null)
 						n.resetColor();
-					Line ln = DataSource.Responses[rsp.id] as Line;
+					Line ln = DataSource.GetResponse(rsp.id);
 					if(ln != null)
 						ln.resetColor();
 				}

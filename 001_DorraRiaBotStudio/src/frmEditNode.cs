@@ -292,6 +292,10 @@ namespace DorraRia.BotStudio
 
 		private void frmEditNode_Load(object sender, System.EventArgs e)
 		{
+			// Set once here: populateNodes runs again after the edge dialogs and must not undo
+			// unsaved ticks, which Done applies.
+			chkMoveToBase.Checked = node.node.MoveToBase;
+			chkMoveToRoot.Checked = node.node.MoveToRoot;
 			populateNodes();
 		}
 
@@ -304,8 +308,6 @@ namespace DorraRia.BotStudio
 		private void populateNodes()
 		{
 			txtQ.Text = node.Question;
-			chkMoveToBase.Checked = node.node.MoveToBase;
-			chkMoveToRoot.Checked = node.node.MoveToRoot;
 			lvInNodes.Items.Clear();
 			lvOutNodes.Items.Clear();
 			for(int i=0;i<node.InLines.Count;i++)
@@ -368,6 +370,8 @@ namespace DorraRia.BotStudio
 			// frmRandomQ gets the node ID through Tag.
 			frm.Tag=node.ID;
 			frm.ShowDialog();
+			// An edit to the default message there changes the node, so the box shows it again.
+			txtQ.Text = node.Question;
 		}
 	}
 }

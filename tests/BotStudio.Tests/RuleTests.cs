@@ -1,3 +1,4 @@
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -107,6 +108,63 @@ namespace BotStudio.Tests
             BLogReader reader = new BLogReader(bot);
             reader.Read();
             Assert.Equal("not sure", ((BLog)reader.BLogs.Cast<object>().Single()).rspTxt);
+        });
+
+        [Fact]
+        public void RenamingOrMinimisingANodeMarksTheBotChanged() => Ui.Run(() =>
+        {
+            Start(SampleBot());
+            ELabel caption = R.Get<ELabel>(Node("Node_2"), "lblCaption");
+            R.Call(caption, "Rename");
+            R.Type(caption, "txtCaption", "Ask");
+            R.Click(caption, "txtCaption_Leave");
+            Assert.True(DataSource.BotChanged);
+            DataSource.BotChanged = false;
+            R.Click(Node("Ask"), "cmdRestore_Click");
+            Assert.True(DataSource.BotChanged);
+        });
+
+        [Fact]
+        public void ATickSurvivesTheEdgeDialogsAndAnEditedDefaultMessageShows() => Ui.Run(() =>
+        {
+            Start(SampleBot());
+            string shown = null;
+            using (new Dialogs()
+                .On<frmEditNode>(f =>
+                {
+                    R.Get<CheckBox>(f, "chkMoveToBase").Checked = true;
+                    R.Click(f, "cmdInEdges_Click");
+                    R.Click(f, "cmdRandomQ_Click");
+                    shown = R.Text(f, "txtQ");
+                    R.Click(f, "cmdOK_Click");
+                })
+                .On<frmDetailNode>(f => f.Close())
+                .On<frmRandomQ>(f =>
+                {
+                    R.Get<ListView>(f, "lstQuestions").Items[0].Selected = true;
+                    R.Click(f, "cmdEdit_Click");
+                    R.Click(f, "cmdOK_Click");
+                })
+                .On<frmAddMsg>(f => { R.Type(f, "txtMsg", "Your name?"); R.Click(f, "cmdOK_Click"); }))
+                R.Click(Node("Node_1"), "cmnuEditNode_Click");
+            Assert.True(Node("Node_1").MoveToBase);
+            Assert.Equal("Your name?", shown);
+        });
+
+        [Fact]
+        public void DebugClosesAfterTheLineItTookIsRemoved() => Ui.Run(() =>
+        {
+            Start(SampleBot());
+            using (new Dialogs().Message(DialogResult.OK))
+            {
+                Toolbar("btnDebug");
+                frmDebug debug = Open<frmDebug>();
+                R.Type(debug, "txtSend", "Bob");
+                R.Click(debug, "cmdSend_Click");
+                Main.RemoveResponse("Response_1");
+                debug.Close();
+            }
+            Assert.Equal(Color.Black, R.Get<ELabel>(Node("Node_2"), "lblCaption").ForeColor);
         });
 
         [Fact]
