@@ -99,7 +99,8 @@ namespace DorraRia.MyMessenger
 
         private void tmrClose_Tick(object sender, System.EventArgs e)
         {
-            tmrClose.Stop();
+            // The timer keeps ticking until the popup has closed (it goes with the popup's
+            // components): under Mono, Close does nothing while a modal dialog is open.
             Close();
         }
 

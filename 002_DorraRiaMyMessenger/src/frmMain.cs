@@ -1351,6 +1351,9 @@ namespace DorraRia.MyMessenger
         #endregion
         private void mnuFileExit_Click(object sender, System.EventArgs e)
         {
+            // The tray icon goes first: left to its finalizer, it is removed after the display
+            // has gone, which crashes the exit.
+            pNotify.Dispose();
             Application.Exit();
         }
         #region instant messaging actions
@@ -1860,6 +1863,11 @@ namespace DorraRia.MyMessenger
 
             InitRosterListView();
             RosterTree.Nodes.Clear();
+            // The next session's roster and presences fill these again, so no list shows the
+            // last account's contacts.
+            Contacts.Clear();
+            Groups.Clear();
+            OnlineContacts.Clear();
             // Clearing the chat-window map lets OnMessage and startChat open new windows in the
             // next session.
             Util.Forms.Clear();
@@ -1968,7 +1976,8 @@ namespace DorraRia.MyMessenger
 
         /// <summary>
         /// Does nothing for an empty name or an unknown group. Each member's group list loses this
-        /// group, and its roster item is re-sent with the remaining groups and an empty name.
+        /// group, and its roster item is re-sent with the remaining groups and an empty name. Then
+        /// the group leaves Groups.
         /// </summary>
         private void RemoveGroup(string groupName)
         {
@@ -1987,6 +1996,7 @@ namespace DorraRia.MyMessenger
                 string[] groups = (string[])contactGroups.ToArray(typeof(string));
                 XmppCon.RosterManager.AddRosterItem(new agsXMPP.Jid(jid), "", groups);
             }
+            Groups.Remove(groupName);
         }
 
         private void ctxMnuGroupDelete_Click(object sender, System.EventArgs e)

@@ -611,6 +611,25 @@ namespace MyMessenger.Tests
         }
 
         [Fact]
+        public void ARemovedGroupCanBeAddedAgainAndSignOutForgetsTheContacts()
+        {
+            Run(() =>
+            {
+                string jid = NewUser() + "@localhost";
+                SignIn("alice", "alice123");
+                Con.RosterManager.AddRosterItem(new Jid(jid), null, new[] { "Team" });
+                Until(() => Node("Team", jid) != null, "the group");
+                Tree.SelectedNode = Node("Team", jid).Parent;
+                Click(main, "mnuRemoveGroup_Click");
+                Assert.Null(F<Hashtable>(main, "Groups")["Team"]);
+                Con.RosterManager.RemoveRosterItem(new Jid(jid));
+                Click(main, "mnuFileDisconnect_Click");
+                Assert.Empty(F<Hashtable>(main, "Contacts"));
+                Assert.Empty(F<Hashtable>(main, "Groups"));
+            });
+        }
+
+        [Fact]
         public void HelperBotAnswersANewSendersFirstMessageAndOnlyThatBotAnswersTheRest()
         {
             Run(() =>
