@@ -934,7 +934,8 @@ namespace DorraRia.MyMessenger
         }
         private void XmppCon_OnRosterItem(object sender, agsXMPP.protocol.iq.roster.RosterItem item)
         {
-            // A "remove" push from the server deletes the list view entry only.
+            // The tree drops the contact from each group that the push no longer names.
+            RemoveFromTree(item);
             if (item.Subscription == agsXMPP.protocol.iq.roster.SubscriptionType.remove)
             {
                 ListViewItem removItem = FindRosterListViewItem(item.Jid);
@@ -1056,6 +1057,43 @@ namespace DorraRia.MyMessenger
                     })
                 );
             }
+        }
+        /// <summary>
+        /// Takes the contact out of each tree group, and out of Groups and Contacts, that the roster
+        /// item no longer names (every group for a removal). A group left empty goes too.
+        /// </summary>
+        private void RemoveFromTree(RosterItem ri)
+        {
+            ArrayList keep = new ArrayList();
+            if (ri.Subscription != SubscriptionType.remove)
+            {
+                foreach (agsXMPP.Xml.Dom.Element element in ri.GetGroups())
+                    keep.Add(element.Value == "" ? "Others" : element.Value);
+                if (keep.Count == 0)
+                    keep.Add("Others");
+            }
+            for (int i = RosterTree.Nodes.Count - 1; i >= 0; i--)
+            {
+                TreeNode group = RosterTree.Nodes[i];
+                if (keep.Contains(group.Text))
+                    continue;
+                for (int j = group.Nodes.Count - 1; j >= 0; j--)
+                {
+                    if (group.Nodes[j].Text == ri.Jid.ToString())
+                        group.Nodes.RemoveAt(j);
+                }
+                if (Groups[group.Text] != null)
+                    ((ArrayList)Groups[group.Text]).Remove(ri.Jid.Bare);
+                if (Contacts[ri.Jid.Bare] != null)
+                    ((ArrayList)Contacts[ri.Jid.Bare]).Remove(group.Text);
+                if (group.Nodes.Count == 0)
+                {
+                    RosterTree.Nodes.RemoveAt(i);
+                    Groups.Remove(group.Text);
+                }
+            }
+            if (keep.Count == 0)
+                Contacts.Remove(ri.Jid.Bare);
         }
         private bool TreeContains(TreeNode node, string contact)
         {

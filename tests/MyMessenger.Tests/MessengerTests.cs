@@ -598,7 +598,7 @@ namespace MyMessenger.Tests
         }
 
         [Fact]
-        public void AContactInTwoGroupsIsShownUnderBoth()
+        public void AContactInTwoGroupsIsShownUnderBoth_AndLeavesTheTreeWhenMovedOrRemoved()
         {
             Run(() =>
             {
@@ -606,7 +606,10 @@ namespace MyMessenger.Tests
                 SignIn("alice", "alice123");
                 Con.RosterManager.AddRosterItem(new Jid(jid), null, new[] { "Family", "Club" });
                 Until(() => Node("Family", jid) != null && Node("Club", jid) != null, "both groups");
+                Con.RosterManager.AddRosterItem(new Jid(jid), null, new[] { "Family" });
+                Until(() => Node("Club", jid) == null && F<Hashtable>(main, "Groups")["Club"] == null, "out of Club");
                 Con.RosterManager.RemoveRosterItem(new Jid(jid));
+                Until(() => Node("Family", jid) == null && F<Hashtable>(main, "Contacts")[jid] == null, "out of the tree");
             });
         }
 
