@@ -45,10 +45,6 @@ modules_enabled = {
 	"disco";      -- service discovery (XEP-0030)
 	"vcard";      -- vcard-temp storage (XEP-0054), read by mod_vjud
 	"register";   -- in-band registration (XEP-0077)
-	"ping";
-	"version";
-	"time";
-	"uptime";
 	-- presence, message, iq, offline (offline messages) and posix are loaded by default
 }
 

@@ -218,29 +218,20 @@ namespace DorraRia.MyMessenger
 
         /// <summary>
         /// Fills the fields from the saved settings and returns the saved "sign in automatically"
-        /// flag. Without saved settings, or with unreadable ones, the fields keep their defaults.
+        /// flag. Without saved settings the fields keep their defaults.
         /// </summary>
         public bool LoadSettings()
         {
             if (!File.Exists(SettingsFile))
                 return false;
-            try
-            {
-                XmlDocument doc = new XmlDocument();
-                doc.XmlResolver = null;
-                doc.Load(SettingsFile);
-                XmlElement root = doc.DocumentElement;
-                txtJid.Text = root["Jid"].InnerText;
-                txtPassword.Text = root["Password"].InnerText;
-                txtResource.Text = root["Resource"].InnerText;
-                txtPort.Text = root["Port"].InnerText;
-                chkAutoLogin.Checked = (root["AutoLogin"].InnerText == "true");
-            }
-            catch (Exception e)
-            {
-                System.Diagnostics.Trace.WriteLine(e);
-                return false;
-            }
+            XmlDocument doc = new XmlDocument();
+            doc.Load(SettingsFile);
+            XmlElement root = doc.DocumentElement;
+            txtJid.Text = root["Jid"].InnerText;
+            txtPassword.Text = root["Password"].InnerText;
+            txtResource.Text = root["Resource"].InnerText;
+            txtPort.Text = root["Port"].InnerText;
+            chkAutoLogin.Checked = (root["AutoLogin"].InnerText == "true");
             autoLogin = chkAutoLogin.Checked;
             return autoLogin;
         }
@@ -300,14 +291,7 @@ namespace DorraRia.MyMessenger
             XmppCon.Port = port;
             XmppCon.RegisterAccount = register;
 
-            try
-            {
-                SaveSettings();
-            }
-            catch (Exception ex)
-            {
-                MessageBox.Show(this, "The settings could not be saved: " + ex.Message, App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+            SaveSettings();
             this.DialogResult = DialogResult.OK;
         }
     }

@@ -13,8 +13,6 @@ namespace agsXMPP
 
 		public Jid(string jid)
 		{
-			if (jid == null)
-				throw new ArgumentNullException("jid");
 			jid = jid.Trim();
 			// RFC 7622: the resource is everything after the first '/', the local part is what
 			// comes before the '@' of the rest.

@@ -78,7 +78,6 @@ namespace agsXMPP
 		public string Resource { get; set; }
 		/// <summary>When set, Open registers the account (in-band registration) before signing in.</summary>
 		public bool RegisterAccount { get; set; }
-		public int Priority { get; set; }
 		public string Status { get; set; }
 		public ShowType Show { get; set; }
 		public bool Authenticated { get { return authenticated; } }
@@ -161,22 +160,18 @@ namespace agsXMPP
 		/// <summary>Sends any stanza (message, presence, iq).</summary>
 		public void Send(Element e)
 		{
-			if (e == null)
-				throw new ArgumentNullException("e");
 			StringBuilder sb = new StringBuilder();
 			e.Write(sb, Element.ClientNamespace);
 			Write(sb.ToString(), false);
 		}
 
-		/// <summary>Sends the presence built from Status, Show and Priority.</summary>
+		/// <summary>Sends the presence built from Status and Show.</summary>
 		public void SendMyPresence()
 		{
 			Presence p = new Presence();
 			p.Show = Show;
 			if (!string.IsNullOrEmpty(Status))
 				p.Status = Status;
-			if (Priority != 0)
-				p.Priority = Priority;
 			Send(p);
 		}
 
@@ -856,23 +851,11 @@ namespace agsXMPP
 	{
 		internal XmppClientConnection Connection;
 
-		private XmppClientConnection Con
-		{
-			get
-			{
-				if (Connection == null)
-					throw new InvalidOperationException("This RosterManager belongs to no connection; use XmppClientConnection.RosterManager.");
-				return Connection;
-			}
-		}
-
 		/// <summary>Adds or updates a roster item (name and groups may be null).</summary>
 		public void AddRosterItem(Jid jid, string nickname, string[] groups)
 		{
-			if (jid == null)
-				throw new ArgumentNullException("jid");
 			RosterIq iq = new RosterIq(IqType.set);
-			iq.Id = Con.NextId();
+			iq.Id = Connection.NextId();
 			RosterItem item = new RosterItem();
 			item.Jid = new Jid(jid.Bare);
 			if (!string.IsNullOrEmpty(nickname))
@@ -882,20 +865,18 @@ namespace agsXMPP
 					if (!string.IsNullOrEmpty(g))
 						item.AddChild(new Element("group", g));
 			iq.Query.AddChild(item);
-			Con.Send(iq);
+			Connection.Send(iq);
 		}
 
 		public void RemoveRosterItem(Jid jid)
 		{
-			if (jid == null)
-				throw new ArgumentNullException("jid");
 			RosterIq iq = new RosterIq(IqType.set);
-			iq.Id = Con.NextId();
+			iq.Id = Connection.NextId();
 			RosterItem item = new RosterItem();
 			item.Jid = new Jid(jid.Bare);
 			item.Subscription = SubscriptionType.remove;
 			iq.Query.AddChild(item);
-			Con.Send(iq);
+			Connection.Send(iq);
 		}
 	}
 
@@ -905,10 +886,6 @@ namespace agsXMPP
 
 		private void SendPresence(Jid to, PresenceType type)
 		{
-			if (to == null)
-				throw new ArgumentNullException("to");
-			if (Connection == null)
-				throw new InvalidOperationException("This PresenceManager belongs to no connection; use XmppClientConnection.PresenceManager.");
 			Presence p = new Presence();
 			p.To = new Jid(to.Bare);
 			p.Type = type;
@@ -921,8 +898,6 @@ namespace agsXMPP
 		public void ApproveSubscriptionRequest(Jid to) { SendPresence(to, PresenceType.subscribed); }
 		/// <summary>Refuses (or cancels) the contact's subscription (presence type unsubscribed).</summary>
 		public void RefuseSubscriptionRequest(Jid to) { SendPresence(to, PresenceType.unsubscribed); }
-		/// <summary>Stops seeing the contact's presence (presence type unsubscribe).</summary>
-		public void Unsubscribe(Jid to) { SendPresence(to, PresenceType.unsubscribe); }
 	}
 
 	public class IqGrabber
@@ -932,11 +907,7 @@ namespace agsXMPP
 		/// <summary>Sends iq (an id is given when it has none) and calls cb with the answer (result or error) on the event thread.</summary>
 		public void SendIq(IQ iq, IqCB cb, object cbArg)
 		{
-			if (iq == null)
-				throw new ArgumentNullException("iq");
 			XmppClientConnection con = Connection;
-			if (con == null)
-				throw new InvalidOperationException("This IqGrabber belongs to no connection; use XmppClientConnection.IqGrabber.");
 			if (string.IsNullOrEmpty(iq.Id))
 				iq.Id = con.NextId();
 			if (cb != null)

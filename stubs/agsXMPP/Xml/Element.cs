@@ -153,8 +153,6 @@ namespace agsXMPP.Xml.Dom
 
 		public void AddChild(Element e)
 		{
-			if (e == null)
-				throw new ArgumentNullException("e");
 			if (e.Parent != null)
 				e.Parent.RemoveChild(e);
 			e.Parent = this;
@@ -245,8 +243,6 @@ namespace agsXMPP.Xml.Dom
 	public class ElementList : IEnumerable
 	{
 		private readonly List<Element> items;
-
-		public ElementList() : this(new List<Element>()) { }
 
 		internal ElementList(List<Element> items)
 		{

@@ -1,7 +1,6 @@
 // Stand-in for the agsXMPP client library: a small working replacement written from the
 // messenger's calls, not from that library's code. It speaks real XMPP over TCP.
 using System;
-using System.Globalization;
 using agsXMPP.Xml.Dom;
 
 namespace agsXMPP.protocol.client
@@ -82,18 +81,6 @@ namespace agsXMPP.protocol.client
 		{
 			get { return StanzaHelper.GetEnum(GetTag("show"), ShowType.NONE); }
 			set { StanzaHelper.SetText(this, "show", value == ShowType.NONE ? null : value.ToString()); }
-		}
-
-		/// <summary>The &lt;priority/&gt; value; 0 when there is none.</summary>
-		public int Priority
-		{
-			get
-			{
-				int p;
-				string s = GetTag("priority");
-				return s != null && int.TryParse(s.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out p) ? p : 0;
-			}
-			set { SetTag("priority", value.ToString(CultureInfo.InvariantCulture)); }
 		}
 	}
 
