@@ -197,6 +197,8 @@ namespace DorraRia.MyWebAssembly
 
 			catch
 			{
+				if(rdr!=null)
+					rdr.Close();
 				throw new Exception("Unknown data format or corrupt file.");
 			}
 		}
@@ -330,12 +332,12 @@ namespace DorraRia.MyWebAssembly
 				}
 				else
 					break;
-				// done stays true after a section until a simple field sets it back to false.
+				// done holds only for the section just read.
 				if(!done)
 				{
 					rdr.Read();
-					done = false;
 				}
+				done = false;
 			}
 			// A duplicate or missing node ID throws from Hashtable.Add, and the outer catch
 			// reports it as a corrupt file.
@@ -398,8 +400,6 @@ namespace DorraRia.MyWebAssembly
 					}
 					if(rdr.Name=="Statements")
 						rdr.ReadEndElement();
-				    // Unlike ReadNode, done is never reset to false, so a simple field placed
-				    // after Statements or Events would never be advanced past.
 				    done = true;
                 }
 					//event definition begins
@@ -426,6 +426,7 @@ namespace DorraRia.MyWebAssembly
 				{ 
 					rdr.Read();
 				}
+				done = false;
 			}
 		
 			//here, the <Response> element is done reading, we can therefore

@@ -30,7 +30,7 @@ namespace DorraRia.MyWebAssembly
 
 		public void Write()
 		{
-			writer = new XmlTextWriter(filePath,Encoding.Default);
+			writer = new XmlTextWriter(filePath,Encoding.UTF8);
 			writer.Formatting=Formatting.Indented;
 			writer.Indentation=5;
 

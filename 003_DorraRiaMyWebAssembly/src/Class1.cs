@@ -271,12 +271,12 @@ namespace DorraRia.MyWebAssembly
 						return botOptions.error;
 					}
 
-					MoveEmpty(expRsp.ToNode);
 					// Restarts the scan at index 0 of the node just entered, because the loop
 					// re-reads CurrNode on each pass. MoveEmpty moves only if the current node is
 					// not already in emptyNodes, so a cycle of '-' links ends once every node in
-					// it has been visited.
-					i=-1;
+					// it has been visited, and the scan then goes on with the next response.
+					if (MoveEmpty(expRsp.ToNode))
+						i=-1;
 					continue;
 				}
 				else
@@ -683,8 +683,8 @@ namespace DorraRia.MyWebAssembly
 					if (i>=CurrNode.OutLines.Count-1 && !isMoveFarward && CurrNode.MoveToBase && CurrNode.ID!=_botOptions.botBaseNode)
 					{
 						blogs.Add(new BLog(CurrNode.ID,response));
-						MoveEmpty(_botOptions.botBaseNode);
-						i=-1;
+						if (MoveEmpty(_botOptions.botBaseNode))
+							i=-1;
 					}
 				}
 			}
@@ -725,7 +725,7 @@ namespace DorraRia.MyWebAssembly
 			return SetMsg(nextNode.GetRandomQ());
 		}
 
-		private void MoveEmpty(string nodeID)
+		private bool MoveEmpty(string nodeID)
 		{
 			if (!emptyNodes.Contains(currNode))
 			{
@@ -736,7 +736,9 @@ namespace DorraRia.MyWebAssembly
 					d(CurrNode);
 				}
 				Sort(CurrNode.OutLines);
+				return true;
 			}
+			return false;
 		}
 
 		/// <summary>
@@ -781,9 +783,9 @@ namespace DorraRia.MyWebAssembly
 			for (int i=0;i<stats.Count;i++)
 			{
 				Statement cStat=(Statement)stats[i];
-				// The indexer throws KeyNotFoundException when Var1 is not already defined, so a
-				// statement can only assign to an existing variable.
-				string fVar=_variables[cStat.Var1];
+				// A statement can only assign to an existing variable; any other is skipped.
+				string fVar;
+				_variables.TryGetValue(cStat.Var1, out fVar);
 				string sVar=cStat.Var2;
 				if (fVar!=null && sVar!=null)
 				{

@@ -20,6 +20,8 @@ namespace DorraRia.MyWebAssembly
 		//the relative number of times this response is selected
 		//out of total responses (0-1).
 		public double ratio;
+		// One generator for all responses, so that responses made together get independent ratios.
+		private static Random rand = new Random();
 
 
 		public Response()
@@ -50,7 +52,6 @@ namespace DorraRia.MyWebAssembly
 			}
 			else //automatically determine ratio
 			{
-				Random rand = new Random();
 				ratio = rand.NextDouble();
 				//round to one digit after decimal
 				int temp = (int)(ratio*10);

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.Threading.Tasks;
 using DorraRia.MyWebAssembly;
 using Xunit;
 
@@ -137,6 +138,47 @@ namespace MyWebAssembly.Tests
             R(bf, "Response_1", "Node_1", "Node_2", "-");
             R(bf, "Response_2", "Node_2", "Node_3", "quit");
             Assert.Equal("bye", Start(bf).GetMessage("quit"));
+        }
+
+        /// <summary>Fails instead of hanging the test run.</summary>
+        private static T Within<T>(Func<T> job)
+        {
+            Task<T> t = Task.Run(job);
+            Assert.True(t.Wait(5000), "hangs");
+            return t.Result;
+        }
+
+        [Fact]
+        public void EmptyMovesThatCannotGoOn_EndWithTheError()
+        {
+            BotFile bf = new BotFile();
+            N(bf, "Node_1", "q");
+            N(bf, "Node_2", "menu");
+            R(bf, "Response_1", "Node_1", "Node_2", "-");
+            R(bf, "Response_2", "Node_2", "Node_1", "-");
+            Bot bot = Start(bf);
+            Assert.Equal(bf.BotSettings.error, Within(() => bot.GetMessage("hi")));
+
+            // The start node was left for the base once already when the chat restarts there.
+            bf = new BotFile();
+            N(bf, "Node_1", "start").MoveToBase = true;
+            N(bf, "Node_2", "base");
+            R(bf, "Response_1", "Node_1", "Node_2", "x");
+            bf.BotSettings.botBaseNode = "Node_2";
+            bot = Start(bf);
+            Assert.Equal(bf.BotSettings.error, bot.GetMessage("zzz"));
+            bot.GetMessage();
+            Assert.Equal(bf.BotSettings.error, Within(() => bot.GetMessage("zzz")));
+        }
+
+        [Fact]
+        public void AStatementOnAnUndeclaredVariable_IsSkipped()
+        {
+            BotFile bf = new BotFile();
+            N(bf, "Node_1", "q");
+            N(bf, "Node_2", "a");
+            R(bf, "Response_1", "Node_1", "Node_2", "?").stats.Add(new Statement("nobody", "1"));
+            Assert.Equal("a", Start(bf).GetMessage("hi"));
         }
 
         [Fact]
@@ -279,6 +321,15 @@ namespace MyWebAssembly.Tests
             Assert.Equal(BotOptions.BotType.HelperBot, rd.botOptions.botType);
             Assert.Equal(new object[] { "Node_9" }, rd.remNodes.ToArray());
             Assert.Equal(new object[] { "Response_7", "Response_8" }, rd.remResponses.ToArray());
+
+            // Simple fields may follow the sections of a node or a response.
+            File.WriteAllText(path, "<BOT><Responses><Response><FromNode>Node_1</FromNode><ToNode>Node_2</ToNode>"
+                + "<Statements /><Events /><id>Response_1</id><rspTxt>yes</rspTxt></Response></Responses><Nodes>"
+                + "<Node><Location><X>1</X><Y>2</Y></Location><ID>Node_1</ID><txtQ>q</txtQ></Node></Nodes></BOT>");
+            rd = new BotReader(path);
+            Within(() => { rd.Read(); return true; });
+            Assert.Equal("yes", ((Response)rd.Responses["Response_1"]).ResponseText);
+            Assert.Equal("q", ((Node)rd.Nodes["Node_1"]).txtQ);
 
             string other = Path.Combine(dir, "other.bot");
             File.WriteAllText(other, "<BOT><Stuff/></BOT>");
