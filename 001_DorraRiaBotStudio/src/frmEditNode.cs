@@ -353,6 +353,7 @@ namespace DorraRia.BotStudio
 		{	
 			frmDetailNode frm = new frmDetailNode(node.ID, mainParent, "InEdges");
 			frm.ShowDialog(this);
+			frm.Dispose();
 			// The edge dialog may have changed this node's responses, so the lists are reloaded.
 			populateNodes();
 		}
@@ -361,6 +362,7 @@ namespace DorraRia.BotStudio
 		{
 			frmDetailNode frm = new frmDetailNode(node.ID, mainParent, "OutEdges");
 			frm.ShowDialog(this);
+			frm.Dispose();
 			populateNodes();
 		}
 
@@ -370,6 +372,7 @@ namespace DorraRia.BotStudio
 			// frmRandomQ gets the node ID through Tag.
 			frm.Tag=node.ID;
 			frm.ShowDialog();
+			frm.Dispose();
 			// An edit to the default message there changes the node, so the box shows it again.
 			txtQ.Text = node.Question;
 		}

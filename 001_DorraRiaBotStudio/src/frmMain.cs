@@ -1038,9 +1038,10 @@ namespace DorraRia.BotStudio
 				selLine = string.Empty;
 				selNode = string.Empty;
 							
+				// Disposing a node or line control also takes it off the panel.
 				while (MainPanel.Controls.Count>0)
 				{
-					MainPanel.Controls.RemoveAt(0);
+					MainPanel.Controls[0].Dispose();
 				}
 				DataSource.botOptions = new BotOptions();
 				// An empty path makes the next save prompt for a file name.
