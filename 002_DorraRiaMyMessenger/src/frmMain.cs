@@ -922,18 +922,34 @@ namespace DorraRia.MyMessenger
 
         private void XmppCon_OnRosterStart(object sender)
         {
+            // The connection raises this on its own thread; the form handles it on the UI thread.
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ObjectHandler(XmppCon_OnRosterStart), new object[] { sender });
+                return;
+            }
             // Every Start must be matched by the End handler, or the views stop repainting.
             lvwRoster.BeginUpdate();
             RosterTree.BeginUpdate();
         }
         private void XmppCon_OnRosterEnd(object sender)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ObjectHandler(XmppCon_OnRosterEnd), new object[] { sender });
+                return;
+            }
             lvwRoster.EndUpdate();
             RosterTree.EndUpdate();
             lblWelcome.Text = "Welcome " + XmppCon.MyJID;
         }
         private void XmppCon_OnRosterItem(object sender, agsXMPP.protocol.iq.roster.RosterItem item)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new XmppClientConnection.RosterHandler(XmppCon_OnRosterItem), new object[] { sender, item });
+                return;
+            }
             // The tree drops the contact from each group that the push no longer names.
             RemoveFromTree(item);
             if (item.Subscription == agsXMPP.protocol.iq.roster.SubscriptionType.remove)
@@ -1107,16 +1123,31 @@ namespace DorraRia.MyMessenger
 
         private void XmppCon_OnAgentStart(object sender)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ObjectHandler(XmppCon_OnAgentStart), new object[] { sender });
+                return;
+            }
             lvwRoster.BeginUpdate();
             RosterTree.BeginUpdate();
         }
         private void XmppCon_OnAgentEnd(object sender)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ObjectHandler(XmppCon_OnAgentEnd), new object[] { sender });
+                return;
+            }
             lvwRoster.EndUpdate();
             RosterTree.EndUpdate();
         }
         private void XmppCon_OnAgentItem(object sender, agsXMPP.protocol.iq.agent.Agent agent)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new XmppClientConnection.AgentHandler(XmppCon_OnAgentItem), new object[] { sender, agent });
+                return;
+            }
             agents["" + agent.Jid] = agent;
             ListViewItem i = FindRosterListViewItem(agent.Jid);
             if (i == null)
@@ -1136,6 +1167,11 @@ namespace DorraRia.MyMessenger
 
         private void XmppCon_OnLogin(object sender)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ObjectHandler(XmppCon_OnLogin), new object[] { sender });
+                return;
+            }
             if (XmppCon.Authenticated)
             {
                 setForm();
@@ -1294,6 +1330,11 @@ namespace DorraRia.MyMessenger
 
         private void XmppCon_OnClose(object sender)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ObjectHandler(XmppCon_OnClose), new object[] { sender });
+                return;
+            }
             mnuSignOut.Enabled = false;
             mnuSignIn.Enabled = true;
             mnuRegisterAcc.Enabled = true;
@@ -1309,6 +1350,11 @@ namespace DorraRia.MyMessenger
 
         private void XmppCon_OnError(object sender, Exception ex)
         {
+            if (this.InvokeRequired)
+            {
+                BeginInvoke(new ErrorHandler(XmppCon_OnError), new object[] { sender, ex });
+                return;
+            }
             // mnuSignOut.Enabled doubles as the "session active" flag. Errors raised after a user
             // sign-out are not shown, because the sign-out handler clears it first.
             if (mnuSignOut.Enabled)
@@ -1960,6 +2006,7 @@ namespace DorraRia.MyMessenger
             if (newName == "")
             {
                 MessageBox.Show(this, "Groups name cannot be empty", App.Name, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                e.CancelEdit = true;
                 return;
             }
             if (!RenameGroup(oldName, newName))

@@ -625,6 +625,11 @@ namespace MyMessenger.Tests
                 Tree.SelectedNode = Node("Team", jid).Parent;
                 Click(main, "mnuRemoveGroup_Click");
                 Assert.Null(F<Hashtable>(main, "Groups")["Team"]);
+                Con.RosterManager.AddRosterItem(new Jid(jid), null, new[] { "Crew" });
+                Until(() => Node("Crew", jid) != null, "the second group");
+                Tree.SelectedNode = Node("Crew", jid).Parent;
+                Click(main, "ctxMnuGroupDelete_Click");
+                Until(() => Node("Crew", jid) == null && Node("Others", jid) != null && F<Hashtable>(main, "Groups")["Crew"] == null, "the group deleted from its menu");
                 Con.RosterManager.RemoveRosterItem(new Jid(jid));
                 Click(main, "mnuFileDisconnect_Click");
                 Assert.Empty(F<Hashtable>(main, "Contacts"));
