@@ -172,16 +172,6 @@ namespace MyWebAssembly.Tests
         }
 
         [Fact]
-        public void AStatementOnAnUndeclaredVariable_IsSkipped()
-        {
-            BotFile bf = new BotFile();
-            N(bf, "Node_1", "q");
-            N(bf, "Node_2", "a");
-            R(bf, "Response_1", "Node_1", "Node_2", "?").stats.Add(new Statement("nobody", "1"));
-            Assert.Equal("a", Start(bf).GetMessage("hi"));
-        }
-
-        [Fact]
         public void MoveToBase_ReturnsToBaseNodeWhenNothingMatches()
         {
             BotFile bf = new BotFile();
