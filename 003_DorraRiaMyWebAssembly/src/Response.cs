@@ -55,7 +55,7 @@ namespace DorraRia.MyWebAssembly
 				ratio = rand.NextDouble();
 				//round to one digit after decimal
 				int temp = (int)(ratio*10);
-				ratio = (double)(temp/10.0);
+				ratio = temp/10.0;
 				//restricting it inside 0.2->0.8
 				if(ratio<0.2)
 				{

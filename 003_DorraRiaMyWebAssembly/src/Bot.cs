@@ -29,29 +29,29 @@ namespace DorraRia.MyWebAssembly
 	public class Bot{
         public delegate void botEvent(List<Event> events);
         private BotFile botfile;
-        private event botEvent c;
+        private event botEvent _botEvent;
         public event botEvent BotEvent
         {
             add
             {
-                this.c = (botEvent)System.Delegate.Combine(this.c, value);
+                this._botEvent = (botEvent)System.Delegate.Combine(this._botEvent, value);
             }
             remove
             {
-                this.c = (botEvent)System.Delegate.Remove(this.c, value);
+                this._botEvent = (botEvent)System.Delegate.Remove(this._botEvent, value);
             }
         }
         public delegate void nodeChangeEvent(object Rsp);
-        private event nodeChangeEvent d;
+        private event nodeChangeEvent _nodeChangeEvent;
         public event nodeChangeEvent NodeChangeEvent
         {
             add
             {
-                this.d = (nodeChangeEvent)System.Delegate.Combine(this.d, value);
+                this._nodeChangeEvent = (nodeChangeEvent)System.Delegate.Combine(this._nodeChangeEvent, value);
             }
             remove
             {
-                this.d = (nodeChangeEvent)System.Delegate.Remove(this.d, value);
+                this._nodeChangeEvent = (nodeChangeEvent)System.Delegate.Remove(this._nodeChangeEvent, value);
             }
         }
         private string botPath="";
@@ -706,10 +706,10 @@ namespace DorraRia.MyWebAssembly
 			//execute statement
 			if(expRsp.stats.Count>0)
 				execStats(expRsp.stats);
-            if (expRsp.events.Count > 0 && c!=null)
+            if (expRsp.events.Count > 0 && _botEvent!=null)
 			{
 				//call botEvent
-                c(expRsp.events);
+                _botEvent(expRsp.events);
 			}
 			prevNodes.Add(currNode);
 			// A real move starts a new walk, so nodes left by empty moves may be entered again.
@@ -718,9 +718,9 @@ namespace DorraRia.MyWebAssembly
 			string nextNodeID=expRsp.ToNode;
 			Node nextNode=(Node)_nodes[nextNodeID];
 			currNode=nextNodeID;
-			if (d!=null)
+			if (_nodeChangeEvent!=null)
 			{
-				d(expRsp);
+				_nodeChangeEvent(expRsp);
 			}
 			return SetMsg(nextNode.GetRandomQ());
 		}
@@ -731,9 +731,9 @@ namespace DorraRia.MyWebAssembly
 			{
 				emptyNodes.Add(currNode);
 				currNode=nodeID;
-				if (d!=null)
+				if (_nodeChangeEvent!=null)
 				{
-					d(CurrNode);
+					_nodeChangeEvent(CurrNode);
 				}
 				Sort(CurrNode.OutLines);
 				return true;
@@ -759,8 +759,7 @@ namespace DorraRia.MyWebAssembly
 					if (_variables.ContainsKey(rwrd))
 					{
 						string varvalue=_variables[rwrd].ToString();
-						string tmp=str.Replace(wrd,varvalue);
-						str=tmp;
+						str=str.Replace(wrd,varvalue);
 					}
 				}
 			}
@@ -782,15 +781,14 @@ namespace DorraRia.MyWebAssembly
 		{
 			for (int i=0;i<stats.Count;i++)
 			{
-				Statement cStat=(Statement)stats[i];
+				Statement cStat=stats[i];
 				// A statement can only assign to an existing variable; any other is skipped.
 				string fVar;
 				_variables.TryGetValue(cStat.Var1, out fVar);
 				string sVar=cStat.Var2;
 				if (fVar!=null && sVar!=null)
 				{
-					string val=(SetMsg(sVar));
-					_variables[cStat.Var1]=val;
+					_variables[cStat.Var1]=SetMsg(sVar);
 				}
 			}
 		}
