@@ -84,15 +84,15 @@ namespace DorraRia.BotStudio
 		/// </summary>
 		private void RenameNode(string oldName,string newName)
 		{
-			CtlNode node = (CtlNode)DataSource.Nodes[oldName];
+			CtlNode node = DataSource.Nodes[oldName];
 			for(int i=0;i<node.InLines.Count;i++)
 			{
-				Line line = (Line)DataSource.Responses[node.InLines[i].ToString()];
+				Line line = DataSource.Responses[node.InLines[i].ToString()];
 				line.RenameNode(newName,false);
 			}
 			for(int j=0;j<node.OutLines.Count;j++)
 			{
-				Line line = (Line)DataSource.Responses[node.OutLines[j].ToString()];
+				Line line = DataSource.Responses[node.OutLines[j].ToString()];
 				line.RenameNode(newName,true);
 			}
 			node.ID = newName;

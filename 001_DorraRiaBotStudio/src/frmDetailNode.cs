@@ -147,7 +147,7 @@ namespace DorraRia.BotStudio
                 {
                     // Each InLines entry is a key into DataSource.Responses. The first column
                     // shows the source node.
-                    Line line = (Line) DataSource.Responses[this.node.InLines[i].ToString()];
+                    Line line = DataSource.Responses[this.node.InLines[i].ToString()];
                     ListViewItem item = new ListViewItem(line.response.FromNode);
                     ListViewItem.ListViewSubItemCollection subItems = item.SubItems;
                     string[] items = new string[] { line.ID, line.RspTxt, line.response.priority.ToString() };
@@ -165,7 +165,7 @@ namespace DorraRia.BotStudio
                 {
                     // Same layout as the incoming case, but the first column shows the target
                     // node.
-                    Line line2 = (Line) DataSource.Responses[this.node.OutLines[j].ToString()];
+                    Line line2 = DataSource.Responses[this.node.OutLines[j].ToString()];
                     ListViewItem item2 = new ListViewItem(line2.response.ToNode);
                     ListViewItem.ListViewSubItemCollection collection2 = item2.SubItems;
                     string[] strArray2 = new string[] { line2.ID, line2.RspTxt, line2.response.priority.ToString() };

@@ -312,7 +312,7 @@ namespace DorraRia.BotStudio
 			lvOutNodes.Items.Clear();
 			for(int i=0;i<node.InLines.Count;i++)
 			{
-				Line lineIN = (Line)DataSource.Responses[node.InLines[i].ToString()];
+				Line lineIN = DataSource.Responses[node.InLines[i].ToString()];
 				// In-edges are listed by the node they come from, out-edges by the node they lead
 				// to.
 				ListViewItem item = new ListViewItem(lineIN.response.FromNode);
@@ -321,7 +321,7 @@ namespace DorraRia.BotStudio
 			}
 			for(int i=0;i<node.OutLines.Count;i++)
 			{
-				Line lineOUT = (Line)DataSource.Responses[node.OutLines[i].ToString()];
+				Line lineOUT = DataSource.Responses[node.OutLines[i].ToString()];
 				
 				ListViewItem item = new ListViewItem(lineOUT.response.ToNode);
 				item.SubItems.AddRange(new string[] {lineOUT.ID, lineOUT.response.priority.ToString(), lineOUT.RspTxt});

@@ -930,7 +930,7 @@ namespace DorraRia.BotStudio
 				n1 = NewNode(new Node("","", this.right_click_Point));
 			}
 			else
-				n1 =(CtlNode) DataSource.GetNode(response.FromNode);
+				n1 = DataSource.GetNode(response.FromNode);
 
 			CtlNode n2;
 			if (response.ToNode == "New Node")
@@ -940,7 +940,7 @@ namespace DorraRia.BotStudio
 				n2 = NewNode(new Node("","",new Point(n1.Location.X + 150, n1.Location.Y + 150)));
 			}
 			else
-				n2 =(CtlNode)DataSource.Nodes[response.ToNode];
+				n2 = DataSource.Nodes[response.ToNode];
 			
 			// The markers are replaced by real node names here, so the stored response only ever
 			// refers to existing IDs.
@@ -968,7 +968,7 @@ namespace DorraRia.BotStudio
 		public void EditResponse(string lineID)
 		{
 			frmResponse f = new frmResponse();
-			Line l = (Line) DataSource.Responses[lineID];
+			Line l = DataSource.Responses[lineID];
 			// Tag carries the current response into the dialog and the edited one back out.
 			f.Tag = l.response;
 			
@@ -1126,12 +1126,12 @@ namespace DorraRia.BotStudio
                 // place before NewLine is called.
                 for (int i = 0; i < bf.Nodes.Count; i++)
                 {
-                    NewNode((Node)bf.Nodes[i]);
+                    NewNode(bf.Nodes[i]);
                 }
 
                 for (int i = 0; i < bf.Responses.Count; i++)
                 {
-                    NewLine((Response)bf.Responses[i]);
+                    NewLine(bf.Responses[i]);
                 }
                 // NewNode and NewLine each set BotChanged, so it is reset once everything is
                 // loaded.
